@@ -1,4 +1,3 @@
-using EB3DCore;
 using EBCore;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,0 +1,8 @@
+using EBCore;
+
+namespace GuiDB
+{
+    public class GuiPlate : DbElement
+    {
+    }
+}
