@@ -734,9 +734,9 @@ namespace EB3D
                     }
                     else
                     {
-                        // A plain click replaces the selection. The solids cleared here still keep
-                        // IfBeSel set on their elements, because only the list is emptied.
-                        SelectedSolid.Clear();
+                        // A plain click replaces the selection: the old one is cleared as a plain
+                        // click on empty space clears it, elements and EleUserSels included.
+                        ClearSelectedSolid();
 
                         SetSolidSeletState(ref TempSolid, true);
                         EbDb.UIReDrawAll(true);
@@ -1153,6 +1153,7 @@ namespace EB3D
                     verticesBufferLBS = D3D11.Buffer.Create(device, BindFlags.VertexBuffer, verticesLBS);
                 }
                 Render();
+                return;
             }
             else if (isRotateByMouse)
             {
@@ -1312,8 +1313,9 @@ namespace EB3D
 
 
             }
-            // Updated last on every path, so the next move's delta and Tab-picking use this
-            // position.
+            // Updated last on every path but the box drag, which returns above so that the box's
+            // first corner stays where the button went down; the next move's delta and
+            // Tab-picking use this position.
             mouseLastX = e.X;
             mouseLastY = e.Y;
         }
