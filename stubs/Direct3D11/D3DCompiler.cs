@@ -9,19 +9,13 @@ namespace SharpDX.D3DCompiler
 
     public class ShaderBytecode : DisposeBase
     {
-        public byte[] Data;
-
-        public ShaderBytecode(byte[] buffer)
-        {
-            Data = buffer;
-        }
-
         /// <summary>
         /// Reads the named file, so that a missing shader fails as with the real compiler.
         /// </summary>
         public static ShaderBytecode CompileFromFile(string fileName, string entryPoint, string profile, ShaderFlags shaderFlags = ShaderFlags.None, EffectFlags effectFlags = EffectFlags.None, ShaderMacro[] defines = null, object include = null)
         {
-            return new ShaderBytecode(File.ReadAllBytes(fileName));
+            File.ReadAllBytes(fileName);
+            return new ShaderBytecode();
         }
 
         protected override void Dispose(bool disposing) { }

@@ -1,6 +1,5 @@
 // Stand-in for Direct3D 11 (SharpDX.DXGI), which these machines lack: it presents nothing.
 using System;
-using SharpDX;
 
 namespace SharpDX.DXGI
 {
