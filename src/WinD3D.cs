@@ -287,7 +287,7 @@ namespace EB3D
 
                 context.InputAssembler.PrimitiveTopology = PrimitiveTopology.TriangleList;
                 context.InputAssembler.SetVertexBuffers(0, new D3D11.VertexBufferBinding(verticesBufferF, sizeof(float) * 8, 0));
-                context.Draw(verticesF.Length, 0);
+                context.Draw(verticesF.Length / 2, 0);
             }
 
             //第三条Pipeline，searched solid
@@ -416,7 +416,10 @@ namespace EB3D
             }
             dsDesc.DepthWriteMask = DepthWriteMask.All;
             dsDesc.IsDepthEnabled = true;
-            device.ImmediateContext.OutputMerger.DepthStencilState = new D3D11.DepthStencilState(device, dsDesc);
+            using (D3D11.DepthStencilState dsState = new D3D11.DepthStencilState(device, dsDesc))
+            {// the pipeline keeps its own reference to the bound state, so this one is released
+                device.ImmediateContext.OutputMerger.DepthStencilState = dsState;
+            }
         }
 
         private void MySizeChanged()
@@ -546,9 +549,9 @@ namespace EB3D
         }
         private void MyKeyUp(System.Windows.Forms.KeyEventArgs e)
         {
-            // Any key release clears both modifier flags, even if a modifier is still held.
-            EbDb.IfCtrlDown = false;
-            EbDb.IfShiftDown = false;
+            // Only the release of a modifier clears its flag, as its press set it.
+            if (e.KeyCode == System.Windows.Forms.Keys.ControlKey) { EbDb.IfCtrlDown = false; }
+            else if (e.KeyCode == System.Windows.Forms.Keys.ShiftKey) EbDb.IfShiftDown = false;
         }
 
         private void MyLostFocus(System.EventArgs e)
@@ -805,6 +808,7 @@ namespace EB3D
                 {
                     verticesLBS = null;
                     verticesBufferLBS.Dispose();
+                    verticesBufferLBS = null;
                     // The Shift state is read at release time, not press time. The pool was chosen
                     // at press time, so changing Shift mid-drag mixes the two behaviours.
                     if (EbDb.IfShiftDown)

@@ -32,7 +32,7 @@ namespace EB3D.Tests
             host.Db.GProject.GFloors[0].GBeams[0].IfBeSel = true;
             host.BeginRender(0);
 
-            Assert.Equal(12 * 72, Faces(host).VertexCount);
+            Assert.Equal(12 * 36, Faces(host).VertexCount);
             Assert.Equal(12 * 24, host.Drawn(host.colorL).VertexCount);
             Vector4[] faces = (Vector4[])Faces(host).Vertices;
             var spans = Enumerable.Range(0, 12).Select(i => Zs(faces.Skip(72 * i).Take(72).ToArray())).Select(z => (z.First(), z.Last()));
@@ -48,7 +48,7 @@ namespace EB3D.Tests
             host.Db.ActivView2D.GView = new GuiView() { GLevel = -1, GHeight = -1, GFloor = host.Db.GProject.GFloors[0] };
             host.BeginRender(1);
 
-            Assert.Equal(6 * 72, Faces(host).VertexCount);
+            Assert.Equal(6 * 36, Faces(host).VertexCount);
             Assert.Equal(new float[] { 0, 500, 1500, 2600, 2850, 3000 }, Zs((Vector4[])Faces(host).Vertices));
         }
 
@@ -95,7 +95,7 @@ namespace EB3D.Tests
             host.Db.GProject.GFloors[0].GPlates[0].ifBeDel = true;
             host.NewRender();
 
-            Assert.Equal(10 * 72, Faces(host).VertexCount);
+            Assert.Equal(10 * 36, Faces(host).VertexCount);
             Assert.Equal(camera, host.Wvp);
         }
     }
