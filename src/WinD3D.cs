@@ -530,19 +530,19 @@ namespace EB3D
             if (e.KeyCode == System.Windows.Forms.Keys.ControlKey) { EbDb.IfCtrlDown = true; }
             else if (e.KeyCode == System.Windows.Forms.Keys.ShiftKey) EbDb.IfShiftDown = true;
             else if (e.KeyCode == System.Windows.Forms.Keys.Escape) ClearSelectedSolid();
-            else if (e.KeyData == (System.Windows.Forms.Keys.LButton | System.Windows.Forms.Keys.ShiftKey | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Control))
+            else if (e.KeyData == (System.Windows.Forms.Keys.D1 | System.Windows.Forms.Keys.Control))
             {
                 SetStanView(1);
             }
-            else if (e.KeyData == (System.Windows.Forms.Keys.RButton | System.Windows.Forms.Keys.ShiftKey | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Control))
+            else if (e.KeyData == (System.Windows.Forms.Keys.D2 | System.Windows.Forms.Keys.Control))
             {
                 SetStanView(2);
             }
-            else if (e.KeyData == (System.Windows.Forms.Keys.LButton | System.Windows.Forms.Keys.RButton | System.Windows.Forms.Keys.ShiftKey | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Control))
+            else if (e.KeyData == (System.Windows.Forms.Keys.D3 | System.Windows.Forms.Keys.Control))
             {
                 SetStanView(3);
             }
-            else if (e.KeyData == (System.Windows.Forms.Keys.MButton | System.Windows.Forms.Keys.ShiftKey | System.Windows.Forms.Keys.Space | System.Windows.Forms.Keys.Control))
+            else if (e.KeyData == (System.Windows.Forms.Keys.D4 | System.Windows.Forms.Keys.Control))
             {
                 SetStanView(4);
             }
