@@ -468,7 +468,7 @@ namespace EB3D
                         double minT = 1e50;
                         int minI = 0;
                         int iTest = 0;
-                        Boolean IfMatch123 = false;
+                        Boolean IfMatch = false;
                         foreach (EB3DDB.Solid sd in MatchSolids)
                         {
                             // Tab cycles to the nearest hit other than the solid already hovered.
@@ -490,7 +490,7 @@ namespace EB3D
                                 double t = 0.0;
                                 if (IfRayTriangleIntersect(mouseNormX, mouseNormY, A, B, C, ref t))
                                 {
-                                    IfMatch123 = true;
+                                    IfMatch = true;
                                     // Smaller t means closer to the camera, so the hit kept is the
                                     // front-most triangle across all candidates.
                                     if (t < minT)
@@ -502,7 +502,7 @@ namespace EB3D
                             }
                             iTest++;
                         }
-                        if (IfMatch123)
+                        if (IfMatch)
                         {
                             // Only the hover highlight (verticesLT) changes here. The selection
                             // itself is left as it was.
@@ -1255,7 +1255,7 @@ namespace EB3D
                     double minT = 1e50;
                     int minI = 0;
                     int iTest = 0;
-                    Boolean IfMatch123 = false;
+                    Boolean IfMatch = false;
                     foreach (EB3DDB.Solid sd in MatchSolids)
                     {
                         for (int m = 0; m < sd.verticesF.Length / 6; m++)
@@ -1266,7 +1266,7 @@ namespace EB3D
                             double t = 0.0;
                             if (IfRayTriangleIntersect(mouseNormX, mouseNormY, A, B, C, ref t))
                             {
-                                IfMatch123 = true;
+                                IfMatch = true;
                                 if (t < minT)
                                 {
                                     minT = t;
@@ -1276,7 +1276,7 @@ namespace EB3D
                         }
                         iTest++;
                     }
-                    if (IfMatch123)
+                    if (IfMatch)
                     {
                         TempSolid = MatchSolids[minI];
                         verticesLT = MatchSolids[minI].verticesL;
