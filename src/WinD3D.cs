@@ -1355,7 +1355,7 @@ namespace EB3D
                     // world space, and the ray runs from the camera through it.
                     nearpoint.X = (2.0f * e.X / this.Width - 1.0f) * this.Width / this.Height;
                     nearpoint.Y = -2.0f * e.Y / this.Height + 1.0f;
-                    nearpoint.Z = (float)(1.0f / (float)(Math.Tan(viewAng / 2.0f)));
+                    nearpoint.Z = 1.0f / (float)Math.Tan(viewAng / 2.0f);
                     Matrix view1 = view;
                     view1.Invert();
                     Vector4 PGridTrans = Vector3.Transform(nearpoint, view1);
