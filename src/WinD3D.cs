@@ -718,7 +718,7 @@ namespace EB3D
                         {
                             // Ctrl adds to the selection. The Contains check keeps SelectedSolid
                             // and EleUserSels free of duplicates.
-                            SetSolidSeletState(ref TempSolid, true);
+                            SetSolidSeletState(TempSolid, true);
                             EbDb.UIReDrawAll(true);
                             SelectedSolid.Add(TempSolid);
                             RenewSelectedSolidBuffer();
@@ -729,7 +729,7 @@ namespace EB3D
                     {
                         if (SelectedSolid.Contains(TempSolid))
                         {
-                            SetSolidSeletState(ref TempSolid, false);
+                            SetSolidSeletState(TempSolid, false);
                             EbDb.UIReDrawAll(true);
                             SelectedSolid.Remove(TempSolid);
                             RenewSelectedSolidBuffer();
@@ -741,7 +741,7 @@ namespace EB3D
                         // click on empty space clears it, elements and EleUserSels included.
                         ClearSelectedSolid();
 
-                        SetSolidSeletState(ref TempSolid, true);
+                        SetSolidSeletState(TempSolid, true);
                         EbDb.UIReDrawAll(true);
                         SelectedSolid.Add(TempSolid);
                         RenewSelectedSolidBuffer();
@@ -815,8 +815,7 @@ namespace EB3D
                     {
                         foreach (EB3DDB.Solid sd in TempSolids)
                         {
-                            EB3DDB.Solid sdTemp = sd;
-                            SetSolidSeletState(ref sdTemp, false);
+                            SetSolidSeletState(sd, false);
                             SelectedSolid.Remove(sd);
                         }
                     }
@@ -825,8 +824,7 @@ namespace EB3D
 
                         foreach (EB3DDB.Solid sd in TempSolids)
                         {
-                            EB3DDB.Solid sdTemp = sd;
-                            SetSolidSeletState(ref sdTemp, true);
+                            SetSolidSeletState(sd, true);
                             SelectedSolid.Add(sd);
                         }
                     }
@@ -847,7 +845,7 @@ namespace EB3D
         /// EleUserSels. Stairs are matched on id across all floors; the other types are matched
         /// only within their own floor.
         /// </summary>
-        private void SetSolidSeletState(ref EB3DDB.Solid sd, Boolean bl)
+        private void SetSolidSeletState(EB3DDB.Solid sd, Boolean bl)
         {
             if (sd.idType == 0)
             {
@@ -1581,8 +1579,7 @@ namespace EB3D
             {
                 foreach (EB3DDB.Solid sd in SelectedSolid)
                 {
-                    EB3DDB.Solid sdTemp = sd;
-                    SetSolidSeletState(ref sdTemp, false);
+                    SetSolidSeletState(sd, false);
                 }
                 EbDb.UIReDrawAll(true);
                 SelectedSolid.Clear();
