@@ -1177,27 +1177,21 @@ namespace EB3D
                 // Vertical drag pitches around the camera's right axis, taken from the first
                 // column of the view matrix. A drag across the full height turns 2 radians.
                 float flyAng = 2.0f * (e.Y - mouseLastY) / this.Height;
-                Vector3 newpos = Vector3.Transform(CamPostion, Matrix3x3.RotationAxis(new Vector3(view.M11, view.M21, view.M31), flyAng));
-                CamPostion = newpos;
-                newpos = Vector3.Transform(CamUp, Matrix3x3.RotationAxis(new Vector3(view.M11, view.M21, view.M31), flyAng));
-                CamUp = newpos;
+                CamPostion = Vector3.Transform(CamPostion, Matrix3x3.RotationAxis(new Vector3(view.M11, view.M21, view.M31), flyAng));
+                CamUp = Vector3.Transform(CamUp, Matrix3x3.RotationAxis(new Vector3(view.M11, view.M21, view.M31), flyAng));
                 // Horizontal drag spins around the world Z axis, so Z stays as the vertical axis.
                 // A drag across the full width turns 2 radians.
                 float angZ = 2.0f * (e.X - mouseLastX) / this.Width;
-                newpos = Vector3.Transform(CamPostion, Matrix3x3.RotationZ(angZ));
-                CamPostion = newpos + newRotCenter;
-                newpos = Vector3.Transform(CamUp, Matrix3x3.RotationZ(angZ));
-                CamUp = newpos;
+                CamPostion = Vector3.Transform(CamPostion, Matrix3x3.RotationZ(angZ)) + newRotCenter;
+                CamUp = Vector3.Transform(CamUp, Matrix3x3.RotationZ(angZ));
 
                 // When orbiting a selection, the target is rotated too, so the view keeps its
                 // relative aim instead of snapping to the selection.
                 if (SelectedSolid.Count > 0)
                 {
                     CamTarget = Vector3.Subtract(CamTarget, newRotCenter);
-                    newpos = Vector3.Transform(CamTarget, Matrix3x3.RotationAxis(new Vector3(view.M11, view.M21, view.M31), flyAng));
-                    CamTarget = newpos;
-                    newpos = Vector3.Transform(CamTarget, Matrix3x3.RotationZ(angZ));
-                    CamTarget = newpos + newRotCenter;
+                    CamTarget = Vector3.Transform(CamTarget, Matrix3x3.RotationAxis(new Vector3(view.M11, view.M21, view.M31), flyAng));
+                    CamTarget = Vector3.Transform(CamTarget, Matrix3x3.RotationZ(angZ)) + newRotCenter;
                 }
 
 
