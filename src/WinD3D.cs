@@ -1958,13 +1958,13 @@ namespace EB3D
                         // Each solid is lifted to its floor level. Columns and walls also receive
                         // the floor height. Deleted elements and elements without geometry are
                         // skipped.
-                        Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                        if (TempSolid != null)
+                        Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                        if (movedSolid != null)
                         {
-                            Solids.Add(TempSolid);
+                            Solids.Add(movedSolid);
                             if (sdEle.IfBeSel)
                             {
-                                SelectedSolid.Add(TempSolid);
+                                SelectedSolid.Add(movedSolid);
                             }
                         }
                     }
@@ -1974,13 +1974,13 @@ namespace EB3D
                     if (sdEle.ifBeDel) { continue; }
                     if (sdEle.solid != null)
                     {
-                        Solid TempSolid = sdEle.solid.MoveZ(gLevel, gHeight);
-                        if (TempSolid != null)
+                        Solid movedSolid = sdEle.solid.MoveZ(gLevel, gHeight);
+                        if (movedSolid != null)
                         {
-                            Solids.Add(TempSolid);
+                            Solids.Add(movedSolid);
                             if (sdEle.IfBeSel)
                             {
-                                SelectedSolid.Add(TempSolid);
+                                SelectedSolid.Add(movedSolid);
                             }
                         }
                     }
@@ -1990,13 +1990,13 @@ namespace EB3D
                     if (sdEle.ifBeDel) { continue; }
                     if (sdEle.solid != null)
                     {
-                        Solid TempSolid = sdEle.solid.MoveZ(gLevel, gHeight);
-                        if (TempSolid != null)
+                        Solid movedSolid = sdEle.solid.MoveZ(gLevel, gHeight);
+                        if (movedSolid != null)
                         {
-                            Solids.Add(TempSolid);
+                            Solids.Add(movedSolid);
                             if (sdEle.IfBeSel)
                             {
-                                SelectedSolid.Add(TempSolid);
+                                SelectedSolid.Add(movedSolid);
                             }
                         }
                     }
@@ -2006,13 +2006,13 @@ namespace EB3D
                     if (sdEle.ifBeDel) { continue; }
                     if (sdEle.solid != null)
                     {
-                        Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                        if (TempSolid != null)
+                        Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                        if (movedSolid != null)
                         {
-                            Solids.Add(TempSolid);
+                            Solids.Add(movedSolid);
                             if (sdEle.IfBeSel)
                             {
-                                SelectedSolid.Add(TempSolid);
+                                SelectedSolid.Add(movedSolid);
                             }
                         }
                     }
@@ -2022,13 +2022,13 @@ namespace EB3D
                     if (sdEle.ifBeDel) { continue; }
                     if (sdEle.solid != null)
                     {
-                        Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                        if (TempSolid != null)
+                        Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                        if (movedSolid != null)
                         {
-                            Solids.Add(TempSolid);
+                            Solids.Add(movedSolid);
                             if (sdEle.IfBeSel)
                             {
-                                SelectedSolid.Add(TempSolid);
+                                SelectedSolid.Add(movedSolid);
                             }
                         }
                     }
@@ -2038,13 +2038,13 @@ namespace EB3D
                     if (sdEle.ifBeDel) { continue; }
                     if (sdEle.solid != null)
                     {
-                        Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                        if (TempSolid != null)
+                        Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                        if (movedSolid != null)
                         {
-                            Solids.Add(TempSolid);
+                            Solids.Add(movedSolid);
                             if (sdEle.IfBeSel)
                             {
-                                SelectedSolid.Add(TempSolid);
+                                SelectedSolid.Add(movedSolid);
                             }
                         }
                     }
@@ -2073,13 +2073,13 @@ namespace EB3D
                 if (sdEle.ifBeDel) { continue; }
                 if (sdEle.solid != null)
                 {
-                    Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                    if (TempSolid != null)
+                    Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                    if (movedSolid != null)
                     {
-                        Solids.Add(TempSolid);
+                        Solids.Add(movedSolid);
                         if (sdEle.IfBeSel)
                         {
-                            SelectedSolid.Add(TempSolid);
+                            SelectedSolid.Add(movedSolid);
                         }
                     }
                 }
@@ -2089,13 +2089,13 @@ namespace EB3D
                 if (sdEle.ifBeDel) { continue; }
                 if (sdEle.solid != null)
                 {
-                    Solid TempSolid = sdEle.solid.MoveZ(gLevel, gHeight);
-                    if (TempSolid != null)
+                    Solid movedSolid = sdEle.solid.MoveZ(gLevel, gHeight);
+                    if (movedSolid != null)
                     {
-                        Solids.Add(TempSolid);
+                        Solids.Add(movedSolid);
                         if (sdEle.IfBeSel)
                         {
-                            SelectedSolid.Add(TempSolid);
+                            SelectedSolid.Add(movedSolid);
                         }
                     }
                 }
@@ -2105,13 +2105,13 @@ namespace EB3D
                 if (sdEle.ifBeDel) { continue; }
                 if (sdEle.solid != null)
                 {
-                    Solid TempSolid = sdEle.solid.MoveZ(gLevel, gHeight);
-                    if (TempSolid != null)
+                    Solid movedSolid = sdEle.solid.MoveZ(gLevel, gHeight);
+                    if (movedSolid != null)
                     {
-                        Solids.Add(TempSolid);
+                        Solids.Add(movedSolid);
                         if (sdEle.IfBeSel)
                         {
-                            SelectedSolid.Add(TempSolid);
+                            SelectedSolid.Add(movedSolid);
                         }
                     }
                 }
@@ -2121,13 +2121,13 @@ namespace EB3D
                 if (sdEle.ifBeDel) { continue; }
                 if (sdEle.solid != null)
                 {
-                    Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                    if (TempSolid != null)
+                    Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                    if (movedSolid != null)
                     {
-                        Solids.Add(TempSolid);
+                        Solids.Add(movedSolid);
                         if (sdEle.IfBeSel)
                         {
-                            SelectedSolid.Add(TempSolid);
+                            SelectedSolid.Add(movedSolid);
                         }
                     }
                 }
@@ -2137,13 +2137,13 @@ namespace EB3D
                 if (sdEle.ifBeDel) { continue; }
                 if (sdEle.solid != null)
                 {
-                    Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                    if (TempSolid != null)
+                    Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                    if (movedSolid != null)
                     {
-                        Solids.Add(TempSolid);
+                        Solids.Add(movedSolid);
                         if (sdEle.IfBeSel)
                         {
-                            SelectedSolid.Add(TempSolid);
+                            SelectedSolid.Add(movedSolid);
                         }
                     }
                 }
@@ -2153,13 +2153,13 @@ namespace EB3D
                 if (sdEle.ifBeDel) { continue; }
                 if (sdEle.solid != null)
                 {
-                    Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                    if (TempSolid != null)
+                    Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                    if (movedSolid != null)
                     {
-                        Solids.Add(TempSolid);
+                        Solids.Add(movedSolid);
                         if (sdEle.IfBeSel)
                         {
-                            SelectedSolid.Add(TempSolid);
+                            SelectedSolid.Add(movedSolid);
                         }
                     }
                 }
@@ -2185,11 +2185,11 @@ namespace EB3D
                         if (sdEle.ifBeDel || !sdEle.IfBeSel) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
-                                SelectedSolid.Add(TempSolid);
+                                Solids.Add(movedSolid);
+                                SelectedSolid.Add(movedSolid);
                                 SelectedEles.Add(sdEle);
                             }
                         }
@@ -2199,11 +2199,11 @@ namespace EB3D
                         if (sdEle.ifBeDel || !sdEle.IfBeSel) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel, gHeight);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel, gHeight);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
-                                SelectedSolid.Add(TempSolid);
+                                Solids.Add(movedSolid);
+                                SelectedSolid.Add(movedSolid);
                                 SelectedEles.Add(sdEle);
                             }
                         }
@@ -2213,11 +2213,11 @@ namespace EB3D
                         if (sdEle.ifBeDel || !sdEle.IfBeSel) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel, gHeight);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel, gHeight);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
-                                SelectedSolid.Add(TempSolid);
+                                Solids.Add(movedSolid);
+                                SelectedSolid.Add(movedSolid);
                                 SelectedEles.Add(sdEle);
                             }
                         }
@@ -2227,11 +2227,11 @@ namespace EB3D
                         if (sdEle.ifBeDel || !sdEle.IfBeSel) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
-                                SelectedSolid.Add(TempSolid);
+                                Solids.Add(movedSolid);
+                                SelectedSolid.Add(movedSolid);
                                 SelectedEles.Add(sdEle);
                             }
                         }
@@ -2241,11 +2241,11 @@ namespace EB3D
                         if (sdEle.ifBeDel || !sdEle.IfBeSel) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
-                                SelectedSolid.Add(TempSolid);
+                                Solids.Add(movedSolid);
+                                SelectedSolid.Add(movedSolid);
                                 SelectedEles.Add(sdEle);
                             }
                         }
@@ -2255,11 +2255,11 @@ namespace EB3D
                         if (sdEle.ifBeDel || !sdEle.IfBeSel) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
-                                SelectedSolid.Add(TempSolid);
+                                Solids.Add(movedSolid);
+                                SelectedSolid.Add(movedSolid);
                                 SelectedEles.Add(sdEle);
                             }
                         }
@@ -2277,13 +2277,13 @@ namespace EB3D
                         if (sdEle.ifBeDel || !SelectedEles.Contains(sdEle)) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
+                                Solids.Add(movedSolid);
                                 if (sdEle.IfBeSel)
                                 {
-                                    SelectedSolid.Add(TempSolid);
+                                    SelectedSolid.Add(movedSolid);
                                 }
                             }
                         }
@@ -2293,13 +2293,13 @@ namespace EB3D
                         if (sdEle.ifBeDel || !SelectedEles.Contains(sdEle)) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel, gHeight);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel, gHeight);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
+                                Solids.Add(movedSolid);
                                 if (sdEle.IfBeSel)
                                 {
-                                    SelectedSolid.Add(TempSolid);
+                                    SelectedSolid.Add(movedSolid);
                                 }
                             }
                         }
@@ -2309,13 +2309,13 @@ namespace EB3D
                         if (sdEle.ifBeDel || !SelectedEles.Contains(sdEle)) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel, gHeight);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel, gHeight);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
+                                Solids.Add(movedSolid);
                                 if (sdEle.IfBeSel)
                                 {
-                                    SelectedSolid.Add(TempSolid);
+                                    SelectedSolid.Add(movedSolid);
                                 }
                             }
                         }
@@ -2325,13 +2325,13 @@ namespace EB3D
                         if (sdEle.ifBeDel || !SelectedEles.Contains(sdEle)) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
+                                Solids.Add(movedSolid);
                                 if (sdEle.IfBeSel)
                                 {
-                                    SelectedSolid.Add(TempSolid);
+                                    SelectedSolid.Add(movedSolid);
                                 }
                             }
                         }
@@ -2341,13 +2341,13 @@ namespace EB3D
                         if (sdEle.ifBeDel || !SelectedEles.Contains(sdEle)) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
+                                Solids.Add(movedSolid);
                                 if (sdEle.IfBeSel)
                                 {
-                                    SelectedSolid.Add(TempSolid);
+                                    SelectedSolid.Add(movedSolid);
                                 }
                             }
                         }
@@ -2357,13 +2357,13 @@ namespace EB3D
                         if (sdEle.ifBeDel || !SelectedEles.Contains(sdEle)) { continue; }
                         if (sdEle.solid != null)
                         {
-                            Solid TempSolid = sdEle.solid.MoveZ(gLevel);
-                            if (TempSolid != null)
+                            Solid movedSolid = sdEle.solid.MoveZ(gLevel);
+                            if (movedSolid != null)
                             {
-                                Solids.Add(TempSolid);
+                                Solids.Add(movedSolid);
                                 if (sdEle.IfBeSel)
                                 {
-                                    SelectedSolid.Add(TempSolid);
+                                    SelectedSolid.Add(movedSolid);
                                 }
                             }
                         }
