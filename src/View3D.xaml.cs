@@ -45,23 +45,4 @@ namespace EB3D
         }
 
     }
-
-    /// <summary>
-    /// Sequential layout: 64-byte matrix plus two 16-byte vectors, 96 bytes.
-    /// </summary>
-    internal struct Data
-    {
-        public SharpDX.Matrix worldViewProjection;
-        public SharpDX.Vector4 lightDirection;
-        public SharpDX.Vector4 diffuseCol;
-    }
-
-    /// <summary>
-    /// Data without lightDirection: 64 + 16 = 80 bytes.
-    /// </summary>
-    internal struct Data1
-    {
-        public SharpDX.Matrix worldViewProjection;
-        public SharpDX.Vector4 diffuseCol;
-    }
 }
